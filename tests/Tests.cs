@@ -72,7 +72,7 @@ public class ScreenTests : PluginTest
         Assert.Equal(new[] { "texWhetstoneIcon", "texLanternIcon", "texCompassIcon", "texCrownIcon", "texHeartIcon", "texMirrorIcon", "texDrumIcon", "texLensIcon", "texEclipseIcon", "texAspectIcon" },
             shownItems.Select(itemID => TileTexts(screen, itemID)[0].Trim('[', ']')));
         Assert.Equal(new[] { "[texWhetstoneIcon]", "40", "x0", "Buy", "Sell" }, TileTexts(screen, 1));
-        Assert.Equal(0.9f, Host.Tile(screen, 1).GetComponent<Image>().color.r);
+        Assert.Equal(FenveRia.EarnStartingItems.Resources.resources.tierColors[2], Host.Tile(screen, 0).GetComponent<Image>().color);
 
         Host.Press(screen, "Back");
         Assert.Same(Host.menuController.titleMenuScreen, Host.menuController.desiredMenuScreen);
