@@ -44,12 +44,18 @@ namespace FenveRia
 
                 sendItemNetwork = miniRPC.RegisterAction<ItemPurchased>(Target.Server, (NetworkUser networkUser, ItemPurchased itemInfo) =>
                 {
-                    SendItem(itemInfo);
+                    if (networkUser.connectionToClient == networkConnection)
+                    {
+                        SendItem(itemInfo);
+                    }
                 }, null);
 
                 spawnItemsNetwork = miniRPC.RegisterAction<int>(Target.Server, (NetworkUser networkUser, int filler) =>
                 {
-                    AttemptSpawnItems(filler);
+                    if (networkUser.connectionToClient == networkConnection)
+                    {
+                        AttemptSpawnItems(filler);
+                    }
                 }, null);
 
                 if (NetworkClient.active && gameObject.GetComponent<NetworkIdentity>().hasAuthority)
@@ -62,7 +68,7 @@ namespace FenveRia
             {
                 base.OnStartAuthority();
 
-                if (NetworkServer.active && gameObject.GetComponent<NetworkIdentity>().hasAuthority)
+                if (NetworkServer.active && sendItemNetwork != null && gameObject.GetComponent<NetworkIdentity>().hasAuthority)
                 {
                     SendItems();
                 }

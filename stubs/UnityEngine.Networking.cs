@@ -28,6 +28,7 @@ namespace UnityEngine.Networking
     {
         public NetworkInstanceId netId;
         public bool isLocalPlayer;
+        public NetworkConnection connectionToClient;
 
         public virtual void OnStartAuthority()
         {

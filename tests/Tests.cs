@@ -4,6 +4,7 @@ using MiniRpcLib.Action;
 using RoR2;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -16,6 +17,7 @@ using Xunit;
 public abstract class PluginTest : IDisposable
 {
     private readonly string root = Directory.CreateTempSubdirectory().FullName;
+    private readonly CultureInfo culture = CultureInfo.CurrentCulture;
     // The tiles' item IDs in the order the screen shows them (see Host.Start).
     protected static readonly int[] shownItems = { 1, 5, 3, 0, 2, 4, 10, 11, 12, 13 };
 
@@ -27,6 +29,7 @@ public abstract class PluginTest : IDisposable
 
     public void Dispose()
     {
+        CultureInfo.CurrentCulture = culture;
         Directory.Delete(root, true);
     }
 
@@ -92,6 +95,8 @@ public class ScreenTests : PluginTest
     [Fact]
     public void CreditsComeFromStagesAtTheirMultipliersOrFromProfileCreditsLessWhatIsBought()
     {
+        // The multipliers are written and read with a point, also where the system writes 1.5 as 1,5.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         GameObject screen = Host.OpenScreen();
         Assert.Equal("0,0,0,0,0,0,0,0,0", File.ReadAllText(ConfigFile("Player/UserStages.txt")));
         Assert.Equal("1,2,1,1.5,1,2,4", File.ReadAllText(ConfigFile("RewardMultipliers.txt")));

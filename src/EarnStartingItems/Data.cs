@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using RoR2.Stats;
 
 namespace FenveRia.EarnStartingItems
@@ -384,7 +385,7 @@ namespace FenveRia.EarnStartingItems
                         foreach (string itemPart in itemParts)
                         {
                             float temp = 0;
-                            worked = float.TryParse(itemPart, out temp);
+                            worked = float.TryParse(itemPart, NumberStyles.Float, CultureInfo.InvariantCulture, out temp);
                             multiplierTemp.Add(Mathf.Max(0f, temp));
                             if (!worked)
                             {
@@ -408,8 +409,8 @@ namespace FenveRia.EarnStartingItems
             else
             {
                 StreamWriter sw = new StreamWriter(filePath, false);
-                sw.Write(defaultMultiplier.ToString() + ',' + winMultiplier.ToString() + ',' + lossMutliplier.ToString() + ',' + obliterateMultiplier.ToString()
-                    + ',' + easyMultiplier.ToString() + ',' + normalMultiplier.ToString() + ',' + hardMultiplier.ToString());
+                sw.Write(defaultMultiplier.ToString(CultureInfo.InvariantCulture) + ',' + winMultiplier.ToString(CultureInfo.InvariantCulture) + ',' + lossMutliplier.ToString(CultureInfo.InvariantCulture) + ',' + obliterateMultiplier.ToString(CultureInfo.InvariantCulture)
+                    + ',' + easyMultiplier.ToString(CultureInfo.InvariantCulture) + ',' + normalMultiplier.ToString(CultureInfo.InvariantCulture) + ',' + hardMultiplier.ToString(CultureInfo.InvariantCulture));
                 sw.Close();
             }
         }
